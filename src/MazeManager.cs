@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 public class MazeManager : MonoBehaviour
@@ -63,7 +64,8 @@ public class MazeManager : MonoBehaviour
                 endPoint = WorldSpawner.GridToWorld(new Int2(x2, y2));
                 repeats++;
             } while (mazeGenerator.grid[WorldSpawner.WorldToGrid(endPoint).x, WorldSpawner.WorldToGrid(endPoint).y] == true);
-            StartCoroutine(GPSPathfinder.i.AStar(startPoint, (points) =>
+            // Runs the search to its end here, so its answer is known before the loop tests tryAgain.
+            IEnumerator search = GPSPathfinder.i.AStar(startPoint, (points) =>
             {
                 // Compares the number of route points, not world distance.
                 if(points.Count < minDistance)
@@ -71,7 +73,8 @@ public class MazeManager : MonoBehaviour
                     tryAgain = true;
                     repeats++;
                 }
-            }, endPoint));
+            }, endPoint);
+            while (search.MoveNext()) { }
         }
 
         Instantiate(winPoint, endPoint, winPoint.transform.rotation);
