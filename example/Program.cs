@@ -17,22 +17,34 @@ public static class Program
 
     public static void Main(string[] args)
     {
+        Console.SetOut(new RepeatFilter(Console.Out));
         if (args.Length > 0)
         {
             Random.InitState(int.Parse(args[0]));
         }
-        Console.SetOut(new RepeatFilter(Console.Out));
-        Scenes.Register();
-        SceneManager.LoadScene("Frist");
-        Host.Frame(FrameTime);
+        Start();
         for (string line; (line = Console.ReadLine()) != null;)
         {
-            Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            Run(line);
         }
     }
 
-    static void Run(string[] words)
+    /// Loads the start-up scene, as the player does on launch.
+    public static void Start()
     {
+        Scenes.Register();
+        SceneManager.LoadScene("Frist");
+        Host.Frame(FrameTime);
+    }
+
+    /// Carries out one line of input.
+    public static void Run(string line)
+    {
+        string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0)
+        {
+            return;
+        }
         if (words.Length == 1 && words[0] == "show")
         {
             Console.WriteLine(View());
@@ -78,7 +90,7 @@ public static class Program
 
     /// The maze (# wall, . road, o main route, + return route, S start, E end, c car, P player)
     /// and a status line.
-    public static string View()
+    static string View()
     {
         StringBuilder text = new StringBuilder();
         GameManager game = GameManager.I;
