@@ -42,7 +42,7 @@ namespace UnityEngine
 
             foreach (Coroutine coroutine in coroutines.ToArray())
             {
-                if (coroutine.owner.destroyed || coroutine.owner.gameObject.destroyed)
+                if (coroutine.owner.destroyed)
                 {
                     coroutine.done = true;
                 }
@@ -72,7 +72,7 @@ namespace UnityEngine
                 building = true;
                 scenes[scene]();
                 building = false;
-                foreach (GameObject gameObject in objects.Where(o => o.transform.parent == null).ToArray())
+                foreach (GameObject gameObject in objects.Where(o => o.transform.parent == null && !o.destroyed).ToArray())
                 {
                     Awake(gameObject);
                 }
