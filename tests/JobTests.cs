@@ -23,9 +23,15 @@ public class JobTests
     }
 
     /// Launches, clicks Play in the menu and waits for the level's main route.
-    static void StartGame()
+    static void StartGame(int minDistance = 20)
     {
         Program.Start();
+        Action game = Host.scenes["Game"];
+        Host.scenes["Game"] = () =>
+        {
+            game();
+            Object.FindObjectsOfType<MazeManager>()[0].minDistance = minDistance;
+        };
         Program.Run("- 1");
         Program.Run("click Play");
         for (int frame = 0; frame < 300 && (Host.scene != "Game" || GPSPathfinder.i.mainRoad == null); frame++)
@@ -67,6 +73,8 @@ public class JobTests
         Program.Run("- 1");
         Assert.Equal("Game", Host.scene);
         Assert.Same(fade, FadeManager.i);
+        Program.Run("- 1");
+        Assert.True(fade.alpha > 0.9f);
     }
 
     static MazeGenerator Maze(int seed, bool debug, Action onDone)
@@ -122,7 +130,8 @@ public class JobTests
     [Fact]
     public void LevelPutsPlayerAtStartAndWinPointAtEndOfALongEnoughRoute()
     {
-        StartGame();
+        Random.InitState(10);
+        StartGame(60);
         MazeManager level = MazeManager.i;
         Assert.True(IsRoad(level.startPoint) && IsRoad(level.endPoint));
         Assert.True(level.startPoint.x <= 20 && level.startPoint.y <= 20 && level.endPoint.x >= 20 && level.endPoint.y >= 20);
