@@ -27,7 +27,6 @@ namespace UnityEngine
         static GameObject Clone(GameObject original)
         {
             GameObject clone = new GameObject(original.name) { tag = original.tag, activeSelf = original.activeSelf };
-            clone.transform.localPosition = original.transform.localPosition;
             clone.transform.rotation = original.transform.rotation;
             foreach (Component component in original.components.Skip(1))
             {
