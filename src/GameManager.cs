@@ -68,6 +68,8 @@ public class GameManager : MonoBehaviour
 
 	public bool TurnedOn { get; set; }
 
+	private bool losing;
+
 	void Awake()
     {
         i = this;
@@ -142,19 +144,26 @@ public class GameManager : MonoBehaviour
 
     private void Die()
     {
-        StartCoroutine(Losecoroutine("Die"));
+        if (!losing)
+        {
+            StartCoroutine(Losecoroutine("Die"));
+        }
     }
 
     private void TimeDie()
     {
-        StartCoroutine(Losecoroutine("TimeDie"));
+        if (!losing)
+        {
+            StartCoroutine(Losecoroutine("TimeDie"));
+        }
     }
 
     /// <summary>
-    /// Fades out, waits one second for the fade, then loads the named scene.
+    /// Fades out, waits one second for the fade, then loads the named scene; Die and TimeDie start it once.
     /// </summary>
     private IEnumerator Losecoroutine(string scene)
     {
+        losing = true;
         FadeManager.i.Hide();
         yield return new WaitForSeconds(1);
         SceneManager.LoadScene(scene);

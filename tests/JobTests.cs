@@ -275,15 +275,18 @@ public class JobTests
         Program.Run("click Phone");
         float waited = 0;
         float alphaBeforeLoad = 0;
+        int loseCoroutines = 0;
         for (int frame = 0; frame < 200 && Host.scene == "Game"; frame++)
         {
             alphaBeforeLoad = FadeManager.i.alpha;
+            loseCoroutines = Math.Max(loseCoroutines, Host.coroutines.Count(c => c.owner == game));
             Host.Frame(0.25f);
             waited += 0.25f;
         }
         Assert.Equal("Die", Host.scene);
         Assert.InRange(waited, 30.9f, 31.3f);
         Assert.Equal(1, alphaBeforeLoad);
+        Assert.Equal(1, loseCoroutines);
         Program.Run("- 20");
         Assert.Equal(0, FadeManager.i.alpha);
     }
@@ -303,7 +306,9 @@ public class JobTests
         game.currentHours = 18;
         game.currentMinutes = 59;
         game.currentSeconds = 58.5f;
-        Program.Run("- 60");
+        Program.Run("- 20");
+        Assert.Single(Host.coroutines, c => c.owner == game);
+        Program.Run("- 40");
         Assert.Equal("TimeDie", Host.scene);
         Assert.Equal(30, game.TimeLeft);
     }
