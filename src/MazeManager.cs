@@ -59,8 +59,8 @@ public class MazeManager : MonoBehaviour
             endPoint = Vector2.zero;
             do
             {
-                int x2 = (int)Random.Range(mazeGenerator.sizeX * 0.5f, (float)mazeGenerator.sizeX);
-                int y2 = (int)Random.Range(mazeGenerator.sizeY * 0.5f, (float)mazeGenerator.sizeY);
+                int x2 = (int)Random.Range(mazeGenerator.sizeX * 0.5f, mazeGenerator.sizeX);
+                int y2 = (int)Random.Range(mazeGenerator.sizeY * 0.5f, mazeGenerator.sizeY);
                 endPoint = WorldSpawner.GridToWorld(new Int2(x2, y2));
                 repeats++;
             } while (mazeGenerator.grid[WorldSpawner.WorldToGrid(endPoint).x, WorldSpawner.WorldToGrid(endPoint).y] == true);
